@@ -1,0 +1,24 @@
+// Stand-in: the Midas type library's IAppServer interop interface, which can't be had here.
+// It holds only the seven AS_ members that KNmPrtpa implements, with the same signatures.
+namespace Midas
+{
+    /// <summary>
+    /// Stand-in for the Midas application server interface: the seven data calls of a provider.
+    /// </summary>
+    public interface IAppServer
+    {
+        object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData);
+
+        object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData);
+
+        object AS_DataRequest(string ProviderName, object Data);
+
+        object AS_GetProviderNames();
+
+        object AS_GetParams(string ProviderName, ref object OwnerData);
+
+        object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData);
+
+        void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData);
+    }
+}
