@@ -12,7 +12,8 @@ namespace KNmPrtpaServer
     /// <summary>
     /// Stand-in implementation of IKNmPrtpaWCF, one instance per session.
     /// </summary>
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono sends a thrown fault's message only with IncludeExceptionDetailInFaults.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class ServicioKNmPrtpa : IKNmPrtpaWCF
     {
         #region Variables globales
