@@ -48,9 +48,9 @@ namespace KNmPrtpaBD
             // caller has never called it.
             Set_Appserver(g_valueA, g_valueB);
 
-            // ProgramLogin returns 0 on its own communication or timeout failure rather than
-            // throwing. Only a result of 1 from the server stops the reconnect here.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // A result of 1 from the server stops the reconnect here, and so does a communication
+            // or timeout failure, which ProgramLogin returns as 0 with 0 in place of the reply.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
                 throw new COMException(g_Txterror);
             }
@@ -61,6 +61,12 @@ namespace KNmPrtpaBD
             // Kept so that InicializaServer can build the same channel again after a drop.
             g_valueA = valueA; 
             g_valueB = valueB;
+
+            // The channel being replaced is aborted so that it does not stay open.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
 
             ServiceWrapper<KNmPrtpaBD.ServiceReference.IKNmPrtpaWCF> wrapComponetWCF = new ServiceWrapper<KNmPrtpaBD.ServiceReference.IKNmPrtpaWCF>(valueA, valueB);
             com = wrapComponetWCF.Channel;
@@ -73,7 +79,7 @@ namespace KNmPrtpaBD
         public void Dispose()
         {
             // Closing a faulted channel throws, so a faulted channel is aborted instead, and Close
-            // is used only in other states.
+            // is used only in other states. A Close that fails aborts the channel too.
             if (com != null)
             {
                 IClientChannel channel = (IClientChannel)com;
@@ -84,7 +90,18 @@ namespace KNmPrtpaBD
                     return;
                 }
 
-                channel.Close();
+                try
+                {
+                    channel.Close();
+                }
+                catch (CommunicationException)
+                {
+                    channel.Abort();
+                }
+                catch (TimeoutException)
+                {
+                    channel.Abort();
+                }
             }
         }
 

@@ -25,11 +25,17 @@ namespace KactusDiscovery
         }
 
         /// <summary>
-        /// A new channel to the endpoint; it is also an IClientChannel.
+        /// A new channel to the endpoint; it is also an IClientChannel. The factory is closed with
+        /// it.
         /// </summary>
         public T Channel
         {
-            get { return factory.CreateChannel(); }
+            get
+            {
+                T channel = factory.CreateChannel();
+                ((ICommunicationObject)channel).Closed += delegate { factory.Abort(); };
+                return channel;
+            }
         }
         #endregion
     }
