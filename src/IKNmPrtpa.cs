@@ -15,7 +15,7 @@ namespace KNmPrtpaBD
         /// Must be called before any other member, because it creates the channel that every call
         /// uses.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 

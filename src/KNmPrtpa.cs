@@ -26,8 +26,8 @@ namespace KNmPrtpaBD
         private Object g_data_in;
         private Object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
         /// <summary>
         /// Fixed user-facing text that replaces the WCF message on timeouts and, in some methods,
         /// on communication errors.
@@ -46,7 +46,7 @@ namespace KNmPrtpaBD
         {
             // Uses the values stored by the most recent Set_Appserver call. Both are null if the
             // caller has never called it.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
 
             // A result of 1 from the server stops the reconnect here, and so does a communication
             // or timeout failure, which ProgramLogin returns as 0 with 0 in place of the reply.
@@ -56,11 +56,11 @@ namespace KNmPrtpaBD
             }
         }
 
-        public void Set_Appserver(string valueA,string valueB)
+        public void Set_Appserver(string servidor,string puerto)
         {
             // Kept so that InicializaServer can build the same channel again after a drop.
-            g_valueA = valueA; 
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_puerto = puerto;
 
             // The channel being replaced is aborted so that it does not stay open.
             if (com != null)
@@ -68,7 +68,7 @@ namespace KNmPrtpaBD
                 ((IClientChannel)com).Abort();
             }
 
-            ServiceWrapper<KNmPrtpaBD.ServiceReference.IKNmPrtpaWCF> wrapComponetWCF = new ServiceWrapper<KNmPrtpaBD.ServiceReference.IKNmPrtpaWCF>(valueA, valueB);
+            ServiceWrapper<KNmPrtpaBD.ServiceReference.IKNmPrtpaWCF> wrapComponetWCF = new ServiceWrapper<KNmPrtpaBD.ServiceReference.IKNmPrtpaWCF>(servidor, puerto);
             com = wrapComponetWCF.Channel;
         }
 

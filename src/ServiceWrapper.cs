@@ -4,7 +4,7 @@ namespace KactusDiscovery
 {
     /// <summary>
     /// Builds the session channel to the application server: net.tcp without security, at
-    /// net.tcp://{valueA}:{valueB}/{name of the contract}.
+    /// net.tcp://{servidor}:{puerto}/{name of the contract}.
     /// </summary>
     public class ServiceWrapper<T>
     {
@@ -14,12 +14,12 @@ namespace KactusDiscovery
 
         #region Metodos
         /// <summary>
-        /// valueA is the application server's host name and valueB its port.
+        /// servidor is the application server's host name and puerto its port.
         /// </summary>
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
-            EndpointAddress address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+            EndpointAddress address = new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/" + typeof(T).Name);
 
             factory = new ChannelFactory<T>(binding, address);
         }
