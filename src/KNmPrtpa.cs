@@ -68,8 +68,7 @@ namespace KNmPrtpaBD
                 ((IClientChannel)com).Abort();
             }
 
-            ServiceWrapper<KNmPrtpaBD.ServiceReference.IKNmPrtpaWCF> wrapComponetWCF = new ServiceWrapper<KNmPrtpaBD.ServiceReference.IKNmPrtpaWCF>(servidor, puerto);
-            com = wrapComponetWCF.Channel;
+            com = new ServiceWrapper<KNmPrtpaBD.ServiceReference.IKNmPrtpaWCF>(servidor, puerto).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -171,7 +170,7 @@ namespace KNmPrtpaBD
 
             // Anything that is not already an array is wrapped as a single element. For example,
             // "x" becomes ["x"], and DBNull (already turned into "") becomes [""].
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 aParametros = (object[])Params;
             }
@@ -387,13 +386,13 @@ namespace KNmPrtpaBD
                 // Connection and timeout failures are reported through the out values with return
                 // 0 instead of an exception. The caller must therefore check p_txtError as well as
                 // the return value.
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
                 return 0;
             }
             catch (TimeoutException ex)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
                 return 0;
             }
@@ -532,9 +531,7 @@ namespace KNmPrtpaBD
             {
                 object[] aDatos = (object[])pDataIN;
 
-                int iReturn = com.GenerarRMT(aDatos);
-                
-                return iReturn;
+                return com.GenerarRMT(aDatos);
             }
             catch (FaultException ex)
             {
